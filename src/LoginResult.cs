@@ -1,0 +1,3 @@
+namespace BrivoFen.Core;
+
+public enum LoginResult { Ok, BadCredentials, Suspended, Retry }
