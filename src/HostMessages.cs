@@ -8,6 +8,32 @@ namespace BrivoFen.Core;
 /// La page est un contenu tiers : ces messages sont TOUJOURS explicites, minces,
 /// et validés. Jamais d'accès brut au navigateur.
 /// </summary>
+public abstract record HostMessage;
+
+/// <summary>La page est chargée et parle la version donnée du protocole.</summary>
+public sealed record ReadyMessage(int Version) : HostMessage;
+
+/// <summary>Nombre de messages non lus d'un compte (vide : compte unique).</summary>
+public sealed record UnreadMessage(string Account, int Count) : HostMessage;
+
+/// <summary>Arrivée de messages : non lus, nouveaux et jusqu'à trois aperçus.</summary>
+public sealed record NewMailMessage(string Account, int Count, int Fresh, IReadOnlyList<MailItem> Items) : HostMessage;
+
+/// <summary>Aperçu nettoyé d'un message arrivé.</summary>
+public sealed record MailItem(string Id, string From, string Subject);
+
+/// <summary>La session du webmail est fermée.</summary>
+public sealed record SignedOutMessage : HostMessage;
+
+/// <summary>La page demande une connexion.</summary>
+public sealed record LoginRequiredMessage : HostMessage;
+
+/// <summary>L'utilisateur s'est déconnecté.</summary>
+public sealed record LoggedOutMessage : HostMessage;
+
+/// <summary>La page de connexion est ouverte.</summary>
+public sealed record LoginOpenMessage : HostMessage;
+
 /// <summary>Action publique sur /inscription/ (chaque clic renvoie un message).</summary>
 public sealed record SignupOpenMessage : HostMessage;
 
