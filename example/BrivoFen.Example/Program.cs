@@ -28,16 +28,19 @@ while (Console.ReadLine() is { } line)
     switch (message)
     {
         case UnreadMessage unread:
-            Console.WriteLine($"Badge « {Badge.Text(unread.Count)} », info-bulle « {Badge.Tooltip(unread.Count)} »");
+            ShowBadge(unread.Count);
             break;
         case NewMailMessage mail:
             var toast = NotificationPlanner.Plan(mail);
             if (toast is not null)
                 Console.WriteLine($"Notification « {toast.Title} » : {toast.Body.Replace("\n", " / ")}{(toast.OpenMessageId is { } id ? $" (ouvre le message {id})" : "")}");
-            Console.WriteLine($"Badge « {Badge.Text(mail.Count)} », info-bulle « {Badge.Tooltip(mail.Count)} »");
+            ShowBadge(mail.Count);
             break;
         default:
             Console.WriteLine(message);
             break;
     }
 }
+
+static void ShowBadge(int count)
+    => Console.WriteLine($"Badge « {Badge.Text(count)} », info-bulle « {Badge.Tooltip(count)} »");
