@@ -68,8 +68,7 @@ public class HostMessageTests
     [Fact]
     public void Parse_AccountCreated_HidesPassword()
     {
-        var m = Assert.IsType<AccountCreatedMessage>(HostMessageParser.Parse(
-            """{"type":"account-created","email":"ana@courriel.example","password":"s3cret-Pass"}"""));
+        var m = Assert.IsType<AccountCreatedMessage>(HostMessageParser.Parse(Created(Ana, "s3cret-Pass")));
         Assert.Equal((Ana, "s3cret-Pass"), (m.Email, m.Password));
         Assert.Contains(Ana, m.ToString());
         Assert.DoesNotContain("s3cret", m.ToString());
