@@ -95,6 +95,6 @@ public static class UserNotificationState
         AcceptsNotifications => "accepte les notifications",
         QuietTime => "ne pas déranger",
         App => "application plein écran",
-        _ => $"inconnu",
+        _ => "inconnu",
     };
 }
