@@ -8,5 +8,5 @@ public static class Badge
     public static string Text(int count) => count <= 0 ? "" : (count > 99 ? "99+" : count.ToString());
     public static string Tooltip(int count) => count <= 0
         ? "BrivoFen"
-        : (count == 1 ? "BrivoFen — 1 message non lu" : $"BrivoFen — {Math.Min(count, 99_999)} messages non lus");
+        : (count == 1 ? "BrivoFen — 1 message non lu" : $"BrivoFen — {Math.Min(count, HostMessageParser.MaxCount)} messages non lus");
 }
